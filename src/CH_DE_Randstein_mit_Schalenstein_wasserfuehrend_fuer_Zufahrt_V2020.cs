@@ -36,7 +36,6 @@ namespace Subassembly
                 DateTime dllTime = File.GetLastWriteTime(DLLFile);
                 if (dllTime < templateTime) needRecompile = true;
             }
-            else return;
             if (needRecompile)
             {
                 string codes = File.ReadAllText(TemplateFile);

@@ -67,6 +67,9 @@ namespace Subassembly.Tests
 
             File.SetLastWriteTime(template, dllTime.AddHours(1));
             Assert.Contains("Redrawn" + Values, Start(dir));
+
+            File.Delete(template);
+            Assert.Contains("Redrawn" + Values, Start(dir));
         }
 
         [Fact]
