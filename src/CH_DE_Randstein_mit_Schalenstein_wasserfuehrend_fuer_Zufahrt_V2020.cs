@@ -21,9 +21,9 @@ namespace Subassembly
             _GetLogicalNamesMethod = null;
             _GetInputParametersMethod = null;
             _GetOutputParametersMethod = null;
-            string exeLocation = Path.GetDirectoryName(
+            string assemblyLocation = Path.GetDirectoryName(
                Assembly.GetExecutingAssembly().Location);
-            string DLLFile = Path.Combine(exeLocation,
+            string DLLFile = Path.Combine(assemblyLocation,
                 "cc7531b8fc0847f8a59e978e55130d45_Proxy.dll");
             string TemplateFile = Path.Combine(
                 Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath),
